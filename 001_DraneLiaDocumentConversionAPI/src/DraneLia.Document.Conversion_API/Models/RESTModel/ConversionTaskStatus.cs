@@ -1,0 +1,7 @@
+namespace SelroZa.Conversion.Document.Types
+{
+    public class ConversionTaskStatus
+    {
+        public EnmConversionStatus Status { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace SelroZa.Conversion.Document.Types
+{
+    public enum EnmPDFPageOrientation
+    {
+        Portrait = 0,
+        Landscape = 1
+    }
+}

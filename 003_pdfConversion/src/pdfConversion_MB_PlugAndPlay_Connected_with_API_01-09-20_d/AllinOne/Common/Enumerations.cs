@@ -1,0 +1,9 @@
+namespace pdfConversion.Common
+{
+    public enum EnmConversionType
+    {
+        PDF,
+        TIFF,
+        DOCX,
+    }
+}
