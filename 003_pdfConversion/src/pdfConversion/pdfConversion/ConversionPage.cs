@@ -176,12 +176,12 @@ namespace pdfConversion
 
                     var statusResult = await util.CheckStatus(taskResponse.Id, ct);
 
-                    if (statusResult.Status == EnmConversionStatus.Error)
+                    if (statusResult.Status == EnmConversionStatus.Failed)
                     {
                         throw new BusinessException(AppResources.CANT_CONVERT_THIS_FILE);
                     }
 
-                    if (statusResult.Status == EnmConversionStatus.Succes)
+                    if (statusResult.Status == EnmConversionStatus.Completed)
                     {
                         succes = true;
                         break;

@@ -293,7 +293,7 @@ namespace pdfConversion
 
         private string getUri(string path)
         {
-            return "https://conversion-api.service.example/api" + path;
+            return (Environment.GetEnvironmentVariable("CONVERSION_API_URI") ?? "https://conversion-api.service.example") + "/api" + path;
         }
 
         private HttpClientHandler getHttpClientHandler()

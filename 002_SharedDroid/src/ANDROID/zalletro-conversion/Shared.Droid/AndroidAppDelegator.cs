@@ -21,7 +21,6 @@ namespace pdfConversion.Droid
     using System.Threading.Tasks;
     using Java.Util;
     using Android;
-    using Xamarin.Essentials;
     using Xamarin.Forms;
     using FileInfo = Common.FileInfo;
     internal class AndroidAppDelegator : IAppDelegator
@@ -136,7 +135,7 @@ namespace pdfConversion.Droid
                 case EnmConversionType.TIFF:
                     shareIntent.SetType("image/tiff");
                     break;
-                case EnmConversionType.DOC:
+                case EnmConversionType.DOCX:
                     shareIntent.SetType("application/vnd.openxmlformats-officedocument.wordprocessingml.document");
                     break;
                 case EnmConversionType.PDF:
@@ -300,7 +299,7 @@ namespace pdfConversion.Droid
                     case EnmConversionType.TIFF:
                         onTiffConvert();
                         break;
-                    case EnmConversionType.DOC:
+                    case EnmConversionType.DOCX:
                         onDocxConvert();
                         break;
                     default:

@@ -1,0 +1,121 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class ConversionTests
+    {
+        private static string header(string path, int length)
+        {
+            return Encoding.ASCII.GetString(File.ReadAllBytes(path).Take(length).ToArray());
+        }
+
+        [Fact]
+        public void ADocumentIsConvertedToAPdfInTheDocumentsFolder()
+        {
+            var phone = new PhoneSession();
+
+            phone.ConvertToPdf(PhoneSession.MakeFile("notes.txt", "Meeting notes"));
+
+            Assert.Equal("%PDF", header(Path.Combine(phone.Documents, "notes.pdf"), 4));
+        }
+
+        [Fact]
+        public void APdfIsConvertedToTiff()
+        {
+            var phone = new PhoneSession();
+            phone.Tap("2", "[permission granted]");
+            phone.Tap("2", "[file picker] Choose Document (*/*)");
+
+            phone.Tap(PhoneSession.MakePdf(), "do you want to share");
+
+            Assert.Equal("II*\0", header(Path.Combine(phone.Documents, "letter.tif"), 4));
+        }
+
+        [Fact]
+        public void APdfIsConvertedToWord()
+        {
+            var phone = new PhoneSession();
+            phone.Tap("3", "[permission granted]");
+            phone.Tap("3", "[file picker]");
+
+            phone.Tap(PhoneSession.MakePdf(), "do you want to share");
+
+            Assert.Equal("PK", header(Path.Combine(phone.Documents, "letter.docx"), 2));
+        }
+
+        [Fact]
+        public void AFileTheApiCantConvertOrAnApiThatDoesntAnswerEndsInAMessage()
+        {
+            var phone = new PhoneSession();
+            phone.Tap("1", "[permission granted]");
+            phone.Tap("1", "[file picker]");
+            phone.Tap(PhoneSession.MakeFile("data.xyz", "?"), "Currently, we are not supporting the conversion for this file type.");
+            phone.Tap("1", PhoneSession.MainPage);
+
+            Environment.SetEnvironmentVariable("CONVERSION_API_URI", "http://127.0.0.1:9");
+            phone.Tap("1", "[file picker]");
+            phone.Tap(PhoneSession.MakeFile("notes.txt", "n"), "An exception occured. Please try again.");
+            phone.Tap("1", PhoneSession.MainPage);
+
+            Assert.False(Directory.Exists(phone.Documents) && Directory.EnumerateFiles(phone.Documents).Any());
+        }
+
+        [Fact]
+        public void BackDuringAConversionAbortsItOnYes()
+        {
+            var phone = new PhoneSession();
+            phone.Tap("1", "[permission granted]");
+            phone.Tap("1", "[file picker]");
+            phone.Tap(PhoneSession.MakeFile("notes.txt", "n"), "Please wait while conversion");
+
+            phone.Tap("back", "Do you want to abort?\n  1. Yes\n  2. No");
+            phone.Tap("1", PhoneSession.MainPage);
+            phone.Tap("4", "4. Cancel");
+
+            Assert.DoesNotContain("do you want to share", phone.Tap("4", PhoneSession.MainPage));
+        }
+
+        [Fact]
+        public void TheConvertedFileIsSharedAndTheThirdConversionAsksForARating()
+        {
+            var phone = new PhoneSession();
+            var document = PhoneSession.MakeFile("notes.txt", "n");
+            phone.ConvertToPdf(document);
+
+            var chooser = phone.Tap("1", "fileprovider/notes.pdf");
+            Assert.Contains("[chooser] Share converted file with: android.intent.action.SEND type=application/pdf STREAM=content://pdfconversion.droid.fileprovider/notes.pdf", chooser);
+
+            phone.Tap("1", "[file picker]");
+            phone.Tap(document, "do you want to share");
+            phone.Tap("2", PhoneSession.MainPage);
+            phone.Tap("1", "[file picker]");
+            Assert.DoesNotContain("Rate us", phone.Tap(document, "do you want to share"));
+
+            phone.Tap("2", "-- Rate us --\nAre you enjoying using PDF Converter?");
+            Assert.True(File.Exists(Path.Combine(phone.Documents, "notes_1.pdf")));
+        }
+
+        [Fact]
+        public void ADocumentHandedInAtStartIsConvertedWithoutThePicker()
+        {
+            var phone = new PhoneSession(PhoneSession.MakeFile("handed.txt", "Handed in"));
+            phone.Tap("1", "[permission granted]");
+
+            Assert.DoesNotContain("[file picker]", phone.Tap("1", "do you want to share"));
+            Assert.Equal("%PDF", header(Path.Combine(phone.Documents, "handed.pdf"), 4));
+        }
+
+        [Fact]
+        public void ADocumentHandedInThatCantBeReadSaysSo()
+        {
+            var phone = new PhoneSession("/nonexistent/handed.txt");
+            phone.Tap("1", "[permission granted]");
+
+            phone.Tap("1", "Can't access the file.");
+        }
+    }
+}
