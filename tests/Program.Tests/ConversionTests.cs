@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using Xunit;
 
@@ -18,7 +20,7 @@ namespace Program.Tests
         {
             var phone = new PhoneSession();
 
-            phone.ConvertToPdf(PhoneSession.MakeFile("notes.txt", "Meeting notes"));
+            phone.Convert("1", PhoneSession.MakeFile("notes.txt", "Meeting notes"));
 
             Assert.Equal("%PDF", header(Path.Combine(phone.Documents, "notes.pdf"), 4));
         }
@@ -27,10 +29,7 @@ namespace Program.Tests
         public void APdfIsConvertedToTiff()
         {
             var phone = new PhoneSession();
-            phone.Tap("2", "[permission granted]");
-            phone.Tap("2", "[file picker] Choose Document (*/*)");
-
-            phone.Tap(PhoneSession.MakePdf(), "do you want to share");
+            phone.Convert("2", PhoneSession.MakePdf());
 
             Assert.Equal("II*\0", header(Path.Combine(phone.Documents, "letter.tif"), 4));
         }
@@ -39,10 +38,7 @@ namespace Program.Tests
         public void APdfIsConvertedToWord()
         {
             var phone = new PhoneSession();
-            phone.Tap("3", "[permission granted]");
-            phone.Tap("3", "[file picker]");
-
-            phone.Tap(PhoneSession.MakePdf(), "do you want to share");
+            phone.Convert("3", PhoneSession.MakePdf());
 
             Assert.Equal("PK", header(Path.Combine(phone.Documents, "letter.docx"), 2));
         }
@@ -51,12 +47,13 @@ namespace Program.Tests
         public void AFileTheApiCantConvertOrAnApiThatDoesntAnswerEndsInAMessage()
         {
             var phone = new PhoneSession();
-            phone.Tap("1", "[permission granted]");
-            phone.Tap("1", "[file picker]");
-            phone.Tap(PhoneSession.MakeFile("data.xyz", "?"), "Currently, we are not supporting the conversion for this file type.");
+            phone.Convert("1", PhoneSession.MakeFile("data.xyz", "?"), "Currently, we are not supporting the conversion for this file type.");
             phone.Tap("1", PhoneSession.MainPage);
 
-            Environment.SetEnvironmentVariable("CONVERSION_API_URI", "http://127.0.0.1:9");
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            Environment.SetEnvironmentVariable("CONVERSION_API_URI", "http://" + closed.LocalEndpoint);
+            closed.Stop();
             phone.Tap("1", "[file picker]");
             phone.Tap(PhoneSession.MakeFile("notes.txt", "n"), "An exception occured. Please try again.");
             phone.Tap("1", PhoneSession.MainPage);
@@ -68,9 +65,7 @@ namespace Program.Tests
         public void BackDuringAConversionAbortsItOnYes()
         {
             var phone = new PhoneSession();
-            phone.Tap("1", "[permission granted]");
-            phone.Tap("1", "[file picker]");
-            phone.Tap(PhoneSession.MakeFile("notes.txt", "n"), "Please wait while conversion");
+            phone.Convert("1", PhoneSession.MakeFile("notes.txt", "n"), "Please wait while conversion");
 
             phone.Tap("back", "Do you want to abort?\n  1. Yes\n  2. No");
             phone.Tap("1", PhoneSession.MainPage);
@@ -84,7 +79,7 @@ namespace Program.Tests
         {
             var phone = new PhoneSession();
             var document = PhoneSession.MakeFile("notes.txt", "n");
-            phone.ConvertToPdf(document);
+            phone.Convert("1", document);
 
             var chooser = phone.Tap("1", "fileprovider/notes.pdf");
             Assert.Contains("[chooser] Share converted file with: android.intent.action.SEND type=application/pdf STREAM=content://pdfconversion.droid.fileprovider/notes.pdf", chooser);

@@ -72,12 +72,12 @@ namespace Program.Tests
             }
         }
 
-        /// <summary>Converts a document to PDF through the picker, after the storage permission, up to the share question.</summary>
-        public string ConvertToPdf(string document)
+        /// <summary>Taps a conversion's row for the storage permission, again for the picker, and picks the document.</summary>
+        public string Convert(string row, string document, string expected = "do you want to share")
         {
-            Tap("1", "[permission granted]");
-            Tap("1", "[file picker]");
-            return Tap(document, "do you want to share");
+            Tap(row, "[permission granted]");
+            Tap(row, "[file picker]");
+            return Tap(document, expected);
         }
 
         public static string MakeFile(string name, string text)
