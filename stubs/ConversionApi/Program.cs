@@ -52,19 +52,19 @@ namespace ConversionApi
             app.MapPost(Prefix + "AddToPDFConversionQueue", async (HttpRequest request) =>
             {
                 var body = await readBody<AddToPDFConversionQueueRequest>(request);
-                return body == null ? Results.BadRequest() : json(new { Id = queue.Add("pdf", body.FileName, body.FileBytes, null) });
+                return json(new { Id = queue.Add("pdf", body.FileName, body.FileBytes, null) });
             });
 
             app.MapPost(Prefix + "AddToTIFFConversionQueue", async (HttpRequest request) =>
             {
                 var body = await readBody<AddToTIFFConversionQueueRequest>(request);
-                return body == null ? Results.BadRequest() : json(new { Id = queue.Add("tiff", body.FileName, body.FileBytes, body.TargetResolution) });
+                return json(new { Id = queue.Add("tiff", body.FileName, body.FileBytes, body.TargetResolution) });
             });
 
             app.MapPost(Prefix + "AddToDOCXConversionQueue", async (HttpRequest request) =>
             {
                 var body = await readBody<AddToDOCXConversionQueueRequest>(request);
-                return body == null ? Results.BadRequest() : json(new { Id = queue.Add("docx", body.FileName, body.FileBytes, null) });
+                return json(new { Id = queue.Add("docx", body.FileName, body.FileBytes, null) });
             });
 
             app.MapGet(Prefix + "CheckConversionStatus", (string taskId) =>
@@ -106,16 +106,9 @@ namespace ConversionApi
             raw.Position = 0;
 
             bool zipped = request.Headers.ContentEncoding.Any(x => x != null && x.Contains("gzip", StringComparison.OrdinalIgnoreCase));
-            try
+            using (var reader = new StreamReader(zipped ? new GZipStream(raw, CompressionMode.Decompress) : raw, Encoding.UTF8))
             {
-                using (var reader = new StreamReader(zipped ? new GZipStream(raw, CompressionMode.Decompress) : raw, Encoding.UTF8))
-                {
-                    return JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
-                }
-            }
-            catch (Exception)
-            {
-                return null; // not gzip or not JSON
+                return JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
             }
         }
 
