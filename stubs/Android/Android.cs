@@ -221,10 +221,12 @@ namespace Android.Net
     public class Uri : Java.Lang.Object
     {
         private readonly System.Uri uri;
+        private readonly string text;
 
         private Uri(string text)
         {
             uri = new System.Uri(text);
+            this.text = text;
         }
 
         public string Path => System.Uri.UnescapeDataString(uri.AbsolutePath);
@@ -243,7 +245,7 @@ namespace Android.Net
 
         public override string ToString()
         {
-            return uri.AbsoluteUri;
+            return text;
         }
     }
 }

@@ -91,6 +91,7 @@ namespace Program.Tests
             Assert.DoesNotContain("Rate us", phone.Tap(document, "do you want to share"));
 
             phone.Tap("2", "-- Rate us --\nAre you enjoying using PDF Converter?");
+            phone.Tap("1", "[opens] android.intent.action.VIEW market://details?id=pdfConversion.Droid\n");
             Assert.True(File.Exists(Path.Combine(phone.Documents, "notes_1.pdf")));
         }
 
