@@ -221,12 +221,10 @@ namespace Android.Net
     public class Uri : Java.Lang.Object
     {
         private readonly System.Uri uri;
-        private readonly string text;
 
         private Uri(string text)
         {
             uri = new System.Uri(text);
-            this.text = text;
         }
 
         public string Path => System.Uri.UnescapeDataString(uri.AbsolutePath);
@@ -245,7 +243,7 @@ namespace Android.Net
 
         public override string ToString()
         {
-            return text;
+            return uri.OriginalString;
         }
     }
 }
