@@ -40,7 +40,7 @@ namespace PhoneHost
             Storage = Directory.CreateTempSubdirectory("phone-").FullName;
             var manifest = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml")).Root;
             PackageName = (string)manifest.Attribute("package");
-            Providers = manifest.Descendants("provider").Select(p => (string)p.Attribute(android + "authorities")).ToList();
+            Providers = manifest.Descendants("provider").Where(p => p.Elements("meta-data").Any(m => (string)m.Attribute(android + "name") == "android.support.FILE_PROVIDER_PATHS")).Select(p => (string)p.Attribute(android + "authorities")).ToList();
             declared = manifest.Elements("uses-permission").Select(p => (string)p.Attribute(android + "name")).ToList();
             Granted = new HashSet<string>(declared.Except(dangerousPermissions));
             var activity = manifest.Descendants("activity").First(a => a.Descendants("category").Any(c => (string)c.Attribute(android + "name") == "android.intent.category.LAUNCHER"));

@@ -9,7 +9,7 @@ namespace AndroidX.Core.Content
 {
     public static class FileProvider
     {
-        /// <summary>A content Uri for a file, under an authority that the manifest declares.</summary>
+        /// <summary>A content Uri for a file, under an authority that the manifest declares with its paths meta-data.</summary>
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
         {
             if (!Phone.Current.Providers.Contains(authority))

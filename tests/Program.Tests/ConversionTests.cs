@@ -20,7 +20,9 @@ namespace Program.Tests
         {
             var phone = new PhoneSession();
 
-            phone.Convert("1", PhoneSession.MakeFile("notes.txt", "Meeting notes"));
+            var shown = phone.Convert("1", PhoneSession.MakeFile("notes.txt", "Meeting notes"), "Conversion completed, notes.pdf is saved in DOCUMENTS, do you want to share it?");
+
+            Assert.Contains("Please wait while conversion is in progress.\nAt Stage 2\nPhase 1.", shown);
 
             Assert.Equal("%PDF", header(Path.Combine(phone.Documents, "notes.pdf"), 4));
         }
@@ -48,6 +50,11 @@ namespace Program.Tests
         {
             var phone = new PhoneSession();
             phone.Convert("1", PhoneSession.MakeFile("data.xyz", "?"), "Currently, we are not supporting the conversion for this file type.");
+            phone.Tap("1", PhoneSession.MainPage);
+
+            Environment.SetEnvironmentVariable("CONVERSION_API_URI", Environment.GetEnvironmentVariable("CONVERSION_API_URI") + "/missing");
+            phone.Tap("1", "[file picker]");
+            phone.Tap(PhoneSession.MakeFile("notes.txt", "n"), "Could not connect to the conversion service.");
             phone.Tap("1", PhoneSession.MainPage);
 
             var closed = new TcpListener(IPAddress.Loopback, 0);
@@ -90,7 +97,7 @@ namespace Program.Tests
             phone.Tap("1", "[file picker]");
             Assert.DoesNotContain("Rate us", phone.Tap(document, "do you want to share"));
 
-            phone.Tap("2", "-- Rate us --\nAre you enjoying using PDF Converter?");
+            phone.Tap("2", "-- Rate us --\nAre you enjoying using PDF Converter?\n  1. Yes, for sure\n  2. Ask me later\n  3. Never ask again\n");
             phone.Tap("1", "[opens] android.intent.action.VIEW market://details?id=pdfConversion.Droid\n");
             Assert.True(File.Exists(Path.Combine(phone.Documents, "notes_1.pdf")));
         }

@@ -98,7 +98,7 @@ namespace pdfConversion.ResX {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to At Stage.
+        ///   Looks up a localized string similar to At Stage {0}.
         /// </summary>
         public static string AT_STAGE {
             get {
@@ -164,7 +164,7 @@ namespace pdfConversion.ResX {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Conversion on Phase I completed,  do you want to share before converting to the next phase?.
+        ///   Looks up a localized string similar to Conversion completed, {0} is saved in {1}, do you want to share it?.
         /// </summary>
         public static string CONVERSION_DONE_DO_YOU_WANT_TO_SHARE {
             get {
@@ -265,7 +265,7 @@ namespace pdfConversion.ResX {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Could not connect to {0}.
+        ///   Looks up a localized string similar to Could not connect to the conversion service..
         /// </summary>
         public static string COULDNT_CONNECT_CONVERSION {
             get {
@@ -366,7 +366,7 @@ namespace pdfConversion.ResX {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ask for premium conversion.
+        ///   Looks up a localized string similar to Never ask again.
         /// </summary>
         public static string NEVER_ASK_AGAIN {
             get {
@@ -456,7 +456,7 @@ namespace pdfConversion.ResX {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Please wait while conversion {0}..
+        ///   Looks up a localized string similar to Please wait while conversion is in progress..
         /// </summary>
         public static string PLEASE_WAIT_WHILE {
             get {
