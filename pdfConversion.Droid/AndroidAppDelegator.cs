@@ -1,4 +1,3 @@
-using System;
 namespace pdfConversion.Droid
 {
     using System;
@@ -40,7 +39,7 @@ namespace pdfConversion.Droid
                 string folder = Android.OS.Environment.DirectoryDownloads;
                 string foldername = AppResources.DOWNLOAD_FOLDER;
                 
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 19)
+                if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
                 {
                     folder = Android.OS.Environment.DirectoryDocuments;
                     foldername = AppResources.DOCUMENTS_FOLDER;
@@ -114,10 +113,10 @@ namespace pdfConversion.Droid
 
         private void shareFile(Java.IO.File file, EnmConversionType conversionType)
         {
-            Android.Net.Uri imageUri;
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
+            Android.Net.Uri fileUri;
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.N)
             {
-                imageUri = AndroidX.Core.Content.FileProvider.GetUriForFile(MainActivity.Instance, "pdfconversion.droid.fileprovider", file);
+                fileUri = AndroidX.Core.Content.FileProvider.GetUriForFile(MainActivity.Instance, "pdfconversion.droid.fileprovider", file);
             }
             else
             {
@@ -126,10 +125,10 @@ namespace pdfConversion.Droid
                 {
                     filePath = "file://" + filePath;
                 }
-                imageUri = Android.Net.Uri.Parse(filePath);
+                fileUri = Android.Net.Uri.Parse(filePath);
             }
             Intent shareIntent = new Intent(Intent.ActionSend);
-            shareIntent.PutExtra(Intent.ExtraStream, imageUri);
+            shareIntent.PutExtra(Intent.ExtraStream, fileUri);
             switch (conversionType)
             {
                 case EnmConversionType.TIFF:
@@ -241,9 +240,9 @@ namespace pdfConversion.Droid
         {
             try
             {
-                string uniqueLName = Java.Util.Locale.Default.ToString().Replace("_", "-");
-                AppResources.Culture = new CultureInfo(uniqueLName);
-                return uniqueLName;
+                string localeName = Java.Util.Locale.Default.ToString().Replace("_", "-");
+                AppResources.Culture = new CultureInfo(localeName);
+                return localeName;
             }
             catch (Exception)
             {
@@ -251,8 +250,8 @@ namespace pdfConversion.Droid
             try
             {
                 string[] supported = { "af", "am", "cs", "da", "de", "el", "es", "fi", "fr", "id", "it", "ja", "ko", "ms", "no", "pl", "pt", "ro", "ru", "sk", "sr", "sv", "ta", "tr", "uk", "vi", "zh" };
-                string uniqueLName = Java.Util.Locale.Default.ToString().Replace("_", "-");
-                var locales = uniqueLName.Split(new[] { "-" }, StringSplitOptions.RemoveEmptyEntries);
+                string localeName = Java.Util.Locale.Default.ToString().Replace("_", "-");
+                var locales = localeName.Split(new[] { "-" }, StringSplitOptions.RemoveEmptyEntries);
                 bool foundLocale = false;
                 foreach (var item in locales)
                 {
@@ -263,7 +262,7 @@ namespace pdfConversion.Droid
                     {
                         if (lang == local)
                         {
-                            uniqueLName = lang;
+                            localeName = lang;
                             foundLocale = true;
                             break;
                         }
@@ -272,8 +271,8 @@ namespace pdfConversion.Droid
                         break;
                 }
 
-                AppResources.Culture = new CultureInfo(uniqueLName);
-                return uniqueLName;
+                AppResources.Culture = new CultureInfo(localeName);
+                return localeName;
             }
             catch (Exception)
             {
@@ -282,16 +281,16 @@ namespace pdfConversion.Droid
             return culture.ToString();
         }
 
-        public void OpenFile(FileSelectEventArgs conversionType)
+        public void OpenFile(FileSelectEventArgs args)
         {
             try
             {
-                if ((int)Android.OS.Build.VERSION.SdkInt > 22) // 23 = marshmallow
+                if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     if (!verifyStoragePermissions())
                         return;
                 }
-                switch (conversionType.ConversionType)
+                switch (args.ConversionType)
                 {
                     case EnmConversionType.PDF:
                         onPDFConvert();
@@ -473,9 +472,8 @@ namespace pdfConversion.Droid
 
         public static void ManageException(Exception exc)
         {
-            if (exc is BusinessException)
+            if (exc is BusinessException bexc)
             {
-                BusinessException bexc = (BusinessException)exc;
                 ShowMessage(AppResources.ERROR_TITLE, bexc.Message);
             }
             else

@@ -99,9 +99,8 @@ namespace pdfConversion
                 }
                 catch (Exception exc)
                 {
-                    if (exc is BusinessException)
+                    if (exc is BusinessException be)
                     {
-                        BusinessException be = (BusinessException)exc;
                         errorMessage = be.Message;
                     }
                     else
@@ -159,7 +158,7 @@ namespace pdfConversion
                     throw new BusinessException(AppResources.COULDNT_CONNECT_CONVERSION);
                 }
 
-                bool succes = false;
+                bool success = false;
                 int iInternalCounter = 0;
 
                 while (iInternalCounter < 1000)
@@ -183,12 +182,12 @@ namespace pdfConversion
 
                     if (statusResult.Status == EnmConversionStatus.Completed)
                     {
-                        succes = true;
+                        success = true;
                         break;
                     }
                 }
 
-                if (!succes)
+                if (!success)
                 {
                     throw new BusinessException(AppResources.CANT_CONVERT_THIS_FILE);
                 }

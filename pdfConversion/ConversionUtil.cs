@@ -55,7 +55,7 @@ namespace pdfConversion
 
                         if (response.StatusCode == System.Net.HttpStatusCode.OK)
                         {
-                            var json = await resolveResonse<FileConversionQueueItem>(response);
+                            var json = await resolveResponse<FileConversionQueueItem>(response);
 
                             DependencyService.Get<IAppDelegator>().TrackEvent("Conversion", "ConversionRequested", "PDF");
 
@@ -104,7 +104,7 @@ namespace pdfConversion
 
                         if (response.StatusCode == System.Net.HttpStatusCode.OK)
                         {
-                            var json = await resolveResonse<FileConversionQueueItem>(response);
+                            var json = await resolveResponse<FileConversionQueueItem>(response);
 
                             DependencyService.Get<IAppDelegator>().TrackEvent("Conversion", "ConversionRequested", "TIFF");
 
@@ -159,7 +159,7 @@ namespace pdfConversion
                         if (response.StatusCode == System.Net.HttpStatusCode.OK)
                         {
 
-                            var json = await resolveResonse<FileConversionQueueItem>(response);
+                            var json = await resolveResponse<FileConversionQueueItem>(response);
 
                             DependencyService.Get<IAppDelegator>().TrackEvent("Conversion", "ConversionRequested", "DOCX");
 
@@ -174,10 +174,10 @@ namespace pdfConversion
             }
         }
 
-        public async Task<ConversionTaskStatus> CheckStatus(string taskld, CancellationToken ct)
+        public async Task<ConversionTaskStatus> CheckStatus(string taskId, CancellationToken ct)
         {
             string api = "/DocumentConverter/CheckConversionStatus?taskId=";
-            string uri = getUri(api) + taskld + "&token=" + getKey();
+            string uri = getUri(api) + taskId + "&token=" + getKey();
 
             using (var handler = getHttpClientHandler())
             {
@@ -215,7 +215,7 @@ namespace pdfConversion
                 {
                     using (var message = getMessage(HttpMethod.Delete, uri))
                     {
-                        HttpResponseMessage res = await client.SendAsync(message, ct);
+                        await client.SendAsync(message, ct);
                     }
                 }
             }
@@ -256,7 +256,7 @@ namespace pdfConversion
             }
         }
 
-        private async Task<T> resolveResonse<T>(HttpResponseMessage response)
+        private async Task<T> resolveResponse<T>(HttpResponseMessage response)
         {
             string responseAsString;
 
@@ -305,7 +305,7 @@ namespace pdfConversion
             };
 
            handler.ClientCertificateOptions = ClientCertificateOption.Manual;
-            handler.ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, cetChain, policyErrors) => { return policyErrors == SslPolicyErrors.None; };
+            handler.ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, certChain, policyErrors) => { return policyErrors == SslPolicyErrors.None; };
 
             return handler;
         }

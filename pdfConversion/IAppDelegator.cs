@@ -7,7 +7,7 @@ namespace pdfConversion
     {
         string GetCurrentLocale();
         void SaveFile(FileSaveEventArgs args);
-        void OpenFile(FileSelectEventArgs conversionType);
+        void OpenFile(FileSelectEventArgs args);
         void OtherActionClicked(ContentPage sender);
         byte[] Compress(byte[] data);
         byte[] DeCompress(byte[] data);

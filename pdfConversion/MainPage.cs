@@ -93,7 +93,7 @@ namespace pdfConversion
                 }
             };
 
-            if (Device.RuntimePlatform != "iOS")
+            if (Device.RuntimePlatform != Device.iOS)
             {
                 actionsSection.Add(new ImageCell
                 {

@@ -256,6 +256,9 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        Kitkat = 19,
+        M = 23,
+        N = 24,
         P = 28
     }
 
